@@ -13,8 +13,18 @@ namespace KNmIctelBD.Tests
     /// </summary>
     public sealed class Server : IDisposable
     {
+        private static readonly string Exe = FindExe();
+
         public string Port { get; }
         private Process process;
+
+        private static string FindExe()
+        {
+            var root = AppContext.BaseDirectory;
+            while (!File.Exists(Path.Combine(root, "KNmIctelBD.sln")))
+                root = Path.GetDirectoryName(root.TrimEnd('/'));
+            return Path.Combine(root, "stubs/AppServer/bin/Debug/net48/AppServer.exe");
+        }
 
         public Server()
         {
@@ -43,11 +53,7 @@ namespace KNmIctelBD.Tests
 
         private void Start()
         {
-            var root = AppContext.BaseDirectory;
-            while (!File.Exists(Path.Combine(root, "KNmIctelBD.sln")))
-                root = Path.GetDirectoryName(root.TrimEnd('/'));
-            var exe = Path.Combine(root, "stubs/AppServer/bin/Debug/net48/AppServer.exe");
-            process = Process.Start(new ProcessStartInfo("mono", exe + " " + Port) { RedirectStandardOutput = true });
+            process = Process.Start(new ProcessStartInfo("mono", Exe + " " + Port) { RedirectStandardOutput = true });
             process.BeginOutputReadLine();
             var deadline = DateTime.Now.AddSeconds(30);
             while (true)
