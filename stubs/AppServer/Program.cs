@@ -21,8 +21,18 @@ namespace AppServer
         private string user;
         private readonly List<string> providers = new List<string>();
 
-        private static void Log(string text)
+        private IContextChannel channel;
+
+        private void Log(string text)
         {
+            // When a client aborts its session, Mono closes this instance but leaves the channel
+            // open, and its listener then takes no new client: the channel is aborted with it.
+            // Added at the first call, since Mono's own handler has to run first.
+            if (channel == null)
+            {
+                channel = OperationContext.Current.Channel;
+                OperationContext.Current.InstanceContext.Closed += (sender, e) => channel.Abort();
+            }
             Console.WriteLine(DateTime.Now.ToString("HH:mm:ss") + " " + text);
         }
 
