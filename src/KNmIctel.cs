@@ -48,9 +48,9 @@ namespace KNmIctelBD
 
         #region Metodos de Iappserver
         /// <summary>
-        /// Retries once after a communication failure or timeout. The second call runs inside the
-        /// catch block, so a failure there reaches the COM caller as the raw exception and is not
-        /// wrapped.
+        /// Retries once after a communication failure. A timeout is reported and not retried, since
+        /// the server may already have applied the delta. The second call runs inside the catch
+        /// block, so a failure there reaches the COM caller as the raw exception and is not wrapped.
         /// </summary>
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
@@ -80,14 +80,9 @@ namespace KNmIctelBD
                 else
                     return value;
             }
-            catch (TimeoutException)
+            catch (TimeoutException ex)
             {
-                InicializaServer();
-                var value = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (value == null)
-                    return DBNull.Value;
-                else
-                    return value;
+                throw new COMException(ex.GetType().FullName + Message);
             }
             catch (Exception ex)
             {
@@ -178,8 +173,8 @@ namespace KNmIctelBD
             }
             catch (TimeoutException ex)
             {
-                // Unlike AS_ApplyUpdates and AS_GetRecords, a timeout here gets no retry and is
-                // reported with the inactivity message.
+                // Unlike AS_GetRecords, a timeout here gets no retry and is reported with the
+                // inactivity message.
                 throw new COMException(ex.GetType().FullName + Message);
             }
             catch (Exception ex)
@@ -509,8 +504,9 @@ namespace KNmIctelBD
         }
 
         /// <summary>
-        /// The only interface method that reconnects and retries once on a lost connection or
-        /// timeout. The input cast is repeated because the first one is scoped to the try block.
+        /// The only interface method that reconnects and retries once on a lost connection. A timeout
+        /// is reported and not retried, since the server may already have run the SQL. The input
+        /// cast is repeated because the first one is scoped to the try block.
         /// </summary>
         public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
         {
@@ -535,14 +531,9 @@ namespace KNmIctelBD
             pDataOUT = array;
             return value;
           }
-          catch (TimeoutException)
+          catch (TimeoutException ex)
           {
-            InicializaServer();
-            object[] arreglo = (object[])pDataIN;
-            object[] array;
-            var value = com.EjecutarSQL(arreglo, out array, out pStError);
-            pDataOUT = array;
-            return value;
+            throw new COMException(ex.GetType().FullName + "  " + Message);
           }
           catch (Exception ex)
           {

@@ -1,5 +1,7 @@
 using System;
+using System.Reflection;
 using System.Runtime.InteropServices;
+using System.ServiceModel;
 using Xunit;
 
 namespace KNmIctelBD.Tests
@@ -33,6 +35,28 @@ namespace KNmIctelBD.Tests
             server.Restart();
             object parameters = new object[] { "a" }, owner = null;
             Assert.Equal(new object[] { "a" }, proxy.AS_GetRecords("p", -1, out _, 0, "select", ref parameters, ref owner));
+        }
+
+        [Fact]
+        public void TimeoutsAreReportedNotRetried()
+        {
+            // The server may have run the call before the time ran out, so it is not sent again.
+            var proxy = WithNoTime(server.Login());
+            Assert.Throws<COMException>(() => proxy.EjecutarSQL(new object[] { "insert" }, out _, out _));
+            // A call that timed out holds up the stand-in's listener, so each case gets a new one.
+            server.Restart();
+            proxy = WithNoTime(server.Login());
+            object owner = null;
+            Assert.Throws<COMException>(() => proxy.AS_ApplyUpdates("p", new object[] { 1 }, 0, out _, ref owner));
+            server.Restart();
+        }
+
+        /// <summary>Makes every call over the proxy's present channel time out.</summary>
+        private static KNmIctel WithNoTime(KNmIctel proxy)
+        {
+            var channel = typeof(KNmIctel).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(proxy);
+            ((IContextChannel)channel).OperationTimeout = TimeSpan.Zero;
+            return proxy;
         }
 
         [Fact]
