@@ -637,12 +637,14 @@ namespace KNmIctelBD
 
 
         /// <summary>
-        /// Replaces com without closing the previous channel.
+        /// Replaces com, aborting the previous channel so that its server session is released.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
           g_valueA = valueA;
           g_valueB = valueB;
+          if (com != null)
+            ((IClientChannel)com).Abort();
           // Only the Channel is kept from ServiceWrapper, and Dispose casts it to IClientChannel.
           com = new ServiceWrapper<IKNmIctelWCF>(valueA, valueB).Channel;
         }
