@@ -336,19 +336,19 @@ namespace KNmIctelBD
         /// </summary>
         public int Generic(object pDataIN, out object pDataOUT)
         {
-            object[] Arrya;
+            object[] arreglo;
             if (pDataIN is DBNull)
             {
-                Arrya = new object[1];
-                Arrya[0] = "";
+                arreglo = new object[1];
+                arreglo[0] = "";
             }
             else
-                Arrya = (object[])pDataIN;
+                arreglo = (object[])pDataIN;
 
             try
             {
                 object[] pDataOut;
-                var value = com.Generic(Arrya, out pDataOut);
+                var value = com.Generic(arreglo, out pDataOut);
                 pDataOUT = pDataOut;
                 return value;
 
