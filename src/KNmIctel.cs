@@ -455,9 +455,7 @@ namespace KNmIctelBD
             {
                 object[] arreglo = (object[])pDataIN;
 
-                var value = com.GenerarRMT(arreglo);
-
-                return value;
+                return com.GenerarRMT(arreglo);
             }
             catch (FaultException ex)
             {
